@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Ralnotro.MobileDissector.Tracker
+{
+    /// <summary>
+    /// Sends plain events immediately and holds timed events until EndTrack computes their
+    /// duration.
+    /// </summary>
+    class EventTracker
+    {
+        private int _previousId;
+
+        public void Track(string action, string category, string label, int value)
+        {
+            // Null or empty text fields are replaced with the default value so the payload never
+            // carries empty fields.
+            if (String.IsNullOrEmpty(action)) action = DefaultValues.DefaultTextValue;
+            if (String.IsNullOrEmpty(category)) category = DefaultValues.DefaultTextValue;
+            if (String.IsNullOrEmpty(label)) label = DefaultValues.DefaultTextValue;
+
+            var happenTime = DateTime.Now;
+
+            var eventCommand = new EventCommand()
+            {
+                Action = action,
+                Category = category,
+                Label = label,
+                Value = value,
+                EventType = 1,
+                HappenTime = TimeUtility.GetDateTimeString(happenTime),
+                Duration = 0
+            };
+
+            CoreAppTracker.Current.NotifyDataPackageCommandReadyToSend(eventCommand);
+        }
+
+        /// <summary>
+        /// EventType 2 marks a timed event; it is stored under a new id and sent only when EndTrack
+        /// is called with that id.
+        /// </summary>
+        public int BeginTrack(string action, string category, string label, int value)
+        {
+            if (String.IsNullOrEmpty(action)) action = DefaultValues.DefaultTextValue;
+            if (String.IsNullOrEmpty(category)) category = DefaultValues.DefaultTextValue;
+            if (String.IsNullOrEmpty(label)) label = DefaultValues.DefaultTextValue;
+
+            var happenTime = DateTime.Now;
+
+            var eventCommand = new EventCommand()
+            {
+                Action = action,
+                Category = category,
+                Label = label,
+                Value = value,
+                EventType = 2,
+                HappenTime = TimeUtility.GetDateTimeString(happenTime),
+                Duration = 0
+            };
+            
+            var eventId = GenerateId();
+
+            _unfinishedDurationEventCommands.Add(eventId, eventCommand);
+            return eventId;
+        }
+
+        /// <summary>
+        /// Unknown or already-ended ids are ignored, so ending twice sends once.
+        /// </summary>
+        public void EndTrack(int eventId)
+        {
+            if (!_unfinishedDurationEventCommands.ContainsKey(eventId)) return;
+
+            var eventCommand = _unfinishedDurationEventCommands[eventId];
+
+            // Start time is recovered from the stored string, so its precision is limited by
+            // DateTimeFormatString; if parsing fails the duration falls back to 0.
+            DateTime beginHappenTime = DateTime.MinValue;
+            try
+            {
+                beginHappenTime = DateTime.ParseExact(eventCommand.HappenTime,
+                                             TimeUtility.DateTimeFormatString,
+                                             CultureInfo.InvariantCulture);
+            }
+            catch (FormatException)
+            {
+                
+            }
+
+            int duration = 0;
+            if (beginHappenTime == DateTime.MinValue)
+            {
+                duration = 0;
+            }
+            else
+            {
+                DateTime endHappenTime = DateTime.Now;
+                TimeSpan durationInSeconds = endHappenTime - beginHappenTime;
+                int durationInSecondsNumber = (int)durationInSeconds.TotalSeconds;
+                // A clock set backwards would give a negative span; it is clamped to 0.
+                if (durationInSecondsNumber < 0)
+                {
+                    duration = 0;
+                }
+                else
+                {
+                    duration = durationInSecondsNumber;
+                }
+            }
+
+            eventCommand.Duration = duration;
+
+            _unfinishedDurationEventCommands.Remove(eventId);
+
+            CoreAppTracker.Current.NotifyDataPackageCommandReadyToSend(eventCommand);
+        }
+
+        /// <summary>
+        /// Ids start at 1 and only increase, so -1 never collides with a real id.
+        /// </summary>
+        int GenerateId()
+        {
+            lock (_lockedObject)
+            {
+                _previousId++;
+                return _previousId;
+            }
+        }
+
+        private readonly object _lockedObject = new object();
+        private readonly IList<EventCommand> _eventCommands = new List<EventCommand>();
+        private readonly IDictionary<int, EventCommand> _unfinishedDurationEventCommands = new Dictionary<int, EventCommand>(); 
+    }
+}
