@@ -40,6 +40,7 @@ namespace Ralnotro.MobileDissector.Tracker
             _locationTracker = new LocationTracker();
             _pageViewTracker = new PageViewTracker();
             _userIdTracker = new UserIdTracker();
+            CoreApplication.Suspending += CoreApplication_Suspending;
 
             // Loading runs on a pool thread and the constructor blocks until it finishes, so
             // AppKey, AppVersion and _isTrackerAvailable are settled before any Track call;
@@ -60,6 +61,7 @@ namespace Ralnotro.MobileDissector.Tracker
 
         void CoreApplication_Suspending(object sender, SuspendingEventArgs e)
         {
+            if (!_isTrackerAvailable) return;
             // The deferral keeps the app alive until the send completes; it is completed only
             // after the await in the overload below.
             NotifyDataPackageCommandReadyToSend(null, e.SuspendingOperation.GetDeferral());
@@ -187,7 +189,7 @@ namespace Ralnotro.MobileDissector.Tracker
         /// </summary>
         private bool IsEfficientSession()
         {
-            var setting = Constants.GetValuableSessionSetting();
+            var setting = AppTracker.GetValuableSessionSetting();
 
             if (setting.IsSessionValuableSet)
             {
@@ -258,6 +260,7 @@ namespace Ralnotro.MobileDissector.Tracker
 
         public void Dispose()
         {
+            CoreApplication.Suspending -= CoreApplication_Suspending;
             if (_launchingTracker != null)  _launchingTracker.Dispose();
             if (_pageViewTracker != null)  _pageViewTracker.Dispose();
         }

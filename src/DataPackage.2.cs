@@ -9,7 +9,7 @@ namespace Ralnotro.MobileDissector.Tracker
     /// one in the list.
     /// </summary>
     [DataContract(Name="DataPackage")]
-    class DataPackage
+    partial class DataPackage
     {
         [DataMember(Name ="v")]
         public string Version;

@@ -4,23 +4,13 @@ using System.Runtime.Serialization;
 namespace Ralnotro.MobileDissector.Tracker
 {
     /// <summary>
-    /// Serialized payload: header and commands; Version is excluded from the serialized data.
+    /// Serialized payload: version, header and commands, under the keys declared in DataPackage.2.cs.
     /// </summary>
-    [DataContract]
-    class DataPackage
+    partial class DataPackage
     {
         public DataPackage()
         {
             Commands = new List<DataPackageCommand>();
         }
-
-        [IgnoreDataMember]
-        public string Version { get; set; }
-
-        [DataMember(Name = "header")]
-        public DataPackageHeader Header { get; set; }
-
-        [DataMember(Name = "commands")]
-        public IList<DataPackageCommand> Commands;
     }
 }

@@ -7,7 +7,7 @@ namespace Ralnotro.MobileDissector.Tracker
     /// contract name.
     /// </summary>
     [DataContract(Name="dataPackageCommand")]
-    abstract class DataPackageCommand
+    abstract partial class DataPackageCommand
     {
     }
 }

@@ -6,14 +6,13 @@ namespace Ralnotro.MobileDissector.Tracker
     /// KnownType lists the concrete commands so the serializer can handle them through the abstract
     /// Commands list; a new command type must be added here.
     /// </summary>
-    [DataContract]
     [KnownType(typeof(UserIdCommand))]
     [KnownType(typeof(PageViewCommand))]
     [KnownType(typeof(LaunchingCommand))]
     [KnownType(typeof(LocationCommand))]
     [KnownType(typeof(EventCommand))]
     [KnownType(typeof(ErrorCommand))]
-    abstract class DataPackageCommand
+    abstract partial class DataPackageCommand
     {
         protected DataPackageCommand()
         {

@@ -8,7 +8,6 @@ namespace Ralnotro.MobileDissector.Tracker
     using System.Runtime.Serialization.Json;
     using System.Threading.Tasks;
 
-    using Windows.Data.Json;
     internal class DataSender
     {
         /// <summary>

@@ -10,6 +10,16 @@ namespace Ralnotro.MobileDissector.Tracker
 {
     internal partial class DataStore : IDictionary<string, object>
     {
+        private const string MobileDissectorContainerName = "MobileDissector";
+
+        private static readonly object LockedObject;
+
+        private static DataStore _dataStore;
+
+        private ApplicationDataContainer _dataContainer;
+
+        private bool _isInit;
+
         static DataStore()
         {
             LockedObject = new object();

@@ -4,7 +4,6 @@ using Windows.Foundation.Collections;
 using Windows.System.UserProfile;
 
 using Windows.Networking.Connectivity;
-using Windows.Graphics.Display;
 using Windows.System;
 
 namespace Ralnotro.MobileDissector.Tracker
@@ -124,7 +123,7 @@ namespace Ralnotro.MobileDissector.Tracker
             // -1 is sent for checks that do not apply on this platform.
             command.IsCracked = -1;
             command.IsGpsExist = (int)_systemInfoCollector.GetGpsExistInfo();
-            if (_systemInfoCollector.IsCompassExist())
+            if (_systemInfoCollector.IsGyrometerExist())
                 command.IsGyroscopeExist = 1;
             else
                 command.IsGyroscopeExist = 0;

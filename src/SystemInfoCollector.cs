@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using Windows.Graphics.Display;
 using Windows.Devices.Sensors;
-using Windows.Security;
-using Windows.Security.Cryptography;
 using Windows.Storage.Streams;
 using System.Threading.Tasks;
 using Windows.Devices.Enumeration;
@@ -101,7 +98,7 @@ namespace Ralnotro.MobileDissector.Tracker
         /// <returns>returns the screen resolution</returns>
         public string GetScreenResolution()
         {
-            ScreenResolution screen = ScreenResolutionHelper.GetScreenResolution();
+            ScreenResolution screen = ScriptAppTrackerAssistant.GetScreenResolution();
             if (screen == null)
             {
                 return DefaultValues.DefaultTextValue;
@@ -402,7 +399,12 @@ namespace Ralnotro.MobileDissector.Tracker
         /// <returns>Operation System Name</returns>
         public string GetOSName()
         {
-            // Fixed text; the OS version is not queried.
+            // The text a script app supplied, else fixed text; the OS version is not queried.
+            string osNameAndVersion = ScriptAppTrackerAssistant.GetOSNameAndVersion();
+            if (osNameAndVersion != null)
+            {
+                return osNameAndVersion;
+            }
             return "windows 8";
         }
 
