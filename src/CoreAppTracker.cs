@@ -26,6 +26,8 @@ namespace Ralnotro.MobileDissector.Tracker
 
         private bool _isTrackerAvailable;
 
+        private readonly object _lockedObject = new object();
+
         private DataPackageHeader _dataPackageHeader;
 
         public CoreAppTracker()
@@ -139,44 +141,61 @@ namespace Ralnotro.MobileDissector.Tracker
         /// </summary>
         public async void NotifyDataPackageCommandReadyToSend(DataPackageCommand dataPackageCommand, SuspendingDeferral deferral)
         {
-            if (_dataPackageHeader == null)
+            Task sendTask;
+            // The send serializes the package before its first await, so filling the shared header
+            // and serializing it stay under one lock when several threads send at once.
+            lock (_lockedObject)
             {
-                _dataPackageHeader = new DataPackageHeader();
+                if (_dataPackageHeader == null)
+                {
+                    _dataPackageHeader = new DataPackageHeader();
+                }
+
+                _dataPackageHeader.AppKey = AppKey;
+
+                // GetSessionDuration also advances the session clock, so each send accumulates the
+                // time since the previous one.
+                _dataPackageHeader.Duration = _launchingTracker.GetSessionDuration();
+                if (IsEfficientSession())
+                    _dataPackageHeader.IsEfficientSession = 1;
+                else
+                    _dataPackageHeader.IsEfficientSession = 0;
+
+                _dataPackageHeader.IsEnded = 1;
+                _dataPackageHeader.SendingPolicy = 2;
+                _dataPackageHeader.SessionId = _launchingTracker.GetSessionId();
+                // A null command still consumes a serial number, so suspend sends a header-only
+                // package.
+                _dataPackageHeader.SerialNumber += 1;
+
+                var dataSender = new DataSender();
+
+                var dataPackage = new DataPackage();
+
+                dataPackage.Header = _dataPackageHeader;
+                dataPackage.Version = "1.2.0.0";
+                if (dataPackageCommand != null)
+                {
+                    dataPackage.Commands.Add(dataPackageCommand);
+                }
+
+                sendTask = dataSender.RequestSendDataAsync(dataPackage);
             }
 
-            _dataPackageHeader.AppKey = AppKey;
-
-            // GetSessionDuration also advances the session clock, so each send accumulates the
-            // time since the previous one.
-            _dataPackageHeader.Duration = _launchingTracker.GetSessionDuration();
-            if (IsEfficientSession())
-                _dataPackageHeader.IsEfficientSession = 1;
-            else
-                _dataPackageHeader.IsEfficientSession = 0;
-
-            _dataPackageHeader.IsEnded = 1;
-            _dataPackageHeader.SendingPolicy = 2;
-            _dataPackageHeader.SessionId = _launchingTracker.GetSessionId();
-            // A null command still consumes a serial number, so suspend sends a header-only
-            // package.
-            _dataPackageHeader.SerialNumber += 1;
-
-            var dataSender = new DataSender();
-
-            var dataPackage = new DataPackage();
-
-            dataPackage.Header = _dataPackageHeader;
-            dataPackage.Version = "1.2.0.0";
-            if (dataPackageCommand != null)
+            try
             {
-                dataPackage.Commands.Add(dataPackageCommand);
+                await sendTask;
             }
-
-            await dataSender.RequestSendDataAsync(dataPackage);
-
-            // Completed only after the send awaits; if the send throws, async void lets the
-            // exception escape and the deferral is never completed.
-            if (deferral != null)  deferral.Complete();
+            catch (Exception)
+            {
+                // Other failures are dropped like DataSender's HTTP failures; out of an async void
+                // method they would end the app.
+            }
+            finally
+            {
+                // Completed however the send ends, so a failed send cannot hold the suspend.
+                if (deferral != null)  deferral.Complete();
+            }
         }
 
         public string AppKey { get; set; }

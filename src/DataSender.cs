@@ -28,7 +28,7 @@ namespace Ralnotro.MobileDissector.Tracker
             // the server unescaped.
             var contentString = string.Format("v={0}&json={1}", dataPackage.Version, dataPackageInJsonString);
 
-            var client = new HttpClient();
+            using var client = new HttpClient();
             var content = new StringContent(contentString);
             Uri uri = new Uri("http://recv.analytics.example/default.aspx");
             try

@@ -61,7 +61,10 @@ namespace Ralnotro.MobileDissector.Tracker
             
             var eventId = GenerateId();
 
-            _unfinishedDurationEventCommands.Add(eventId, eventCommand);
+            lock (_lockedObject)
+            {
+                _unfinishedDurationEventCommands.Add(eventId, eventCommand);
+            }
             return eventId;
         }
 
@@ -70,9 +73,13 @@ namespace Ralnotro.MobileDissector.Tracker
         /// </summary>
         public void EndTrack(int eventId)
         {
-            if (!_unfinishedDurationEventCommands.ContainsKey(eventId)) return;
+            EventCommand eventCommand;
+            lock (_lockedObject)
+            {
+                if (!_unfinishedDurationEventCommands.ContainsKey(eventId)) return;
 
-            var eventCommand = _unfinishedDurationEventCommands[eventId];
+                eventCommand = _unfinishedDurationEventCommands[eventId];
+            }
 
             // Start time is recovered from the stored string, so its precision is limited by
             // DateTimeFormatString; if parsing fails the duration falls back to 0.
@@ -111,7 +118,11 @@ namespace Ralnotro.MobileDissector.Tracker
 
             eventCommand.Duration = duration;
 
-            _unfinishedDurationEventCommands.Remove(eventId);
+            lock (_lockedObject)
+            {
+                // Of two concurrent calls with the same id, only the one that removes it sends.
+                if (!_unfinishedDurationEventCommands.Remove(eventId)) return;
+            }
 
             CoreAppTracker.Current.NotifyDataPackageCommandReadyToSend(eventCommand);
         }

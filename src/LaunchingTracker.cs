@@ -42,9 +42,9 @@ namespace Ralnotro.MobileDissector.Tracker
         }
 
         /// <summary>
-        /// Adds whole seconds elapsed since the last call, truncating fractions and clamping
-        /// negative spans to 0; before TrackLaunching there is no reference time, so the total
-        /// stays 0.
+        /// Adds whole seconds elapsed since the last call, keeping fractions for the next one and
+        /// clamping negative spans to 0; before TrackLaunching there is no reference time, so the
+        /// total stays 0.
         /// </summary>
         void UpdateSessoinDuration()
         {
@@ -57,9 +57,13 @@ namespace Ralnotro.MobileDissector.Tracker
                 {
                     duration = 0;
                 }
-                // Truncation drops the fractional part at every call, e.g. two calls 1.6 seconds
-                // apart each add 1, not 3.2 in total.
+                // Only the whole seconds added are used up and the fraction carries over, e.g.
+                // calls 0.8 and 1.6 seconds after the first give a total of 1, not 0.
                 _totalDurationInSeconds += duration;
+                if (timeSpan.Ticks >= 0)
+                {
+                    currentTime = _previousRecordedTime.AddSeconds(duration);
+                }
             }
             else
             {

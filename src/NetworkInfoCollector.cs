@@ -92,7 +92,7 @@ namespace Ralnotro.MobileDissector.Tracker
                 }
                 else
                 {
-                    // IANA ifType values: 6 and 71 count as Wifi, 243 and 344 as cell networks;
+                    // IANA ifType values: 6 and 71 count as Wifi, 243 and 244 as cell networks;
                     // any other type gives Unknown.
                     uint ianaInterfaceType = internetConnectionProfileNetworkAdapter.IanaInterfaceType;
                     if (ianaInterfaceType == 6)
@@ -114,7 +114,7 @@ namespace Ralnotro.MobileDissector.Tracker
                         // For cellular links the profile name is taken as the carrier name.
                         carrierName = internetConnectionProfile.ProfileName;
                     }
-                    else if (ianaInterfaceType == 344)
+                    else if (ianaInterfaceType == 244)
                     {
                         // WWAN
                         connectionType = InternetConnectionType.CellNetwork;

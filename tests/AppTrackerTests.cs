@@ -1,8 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Text.Json;
 using System.Threading;
+using System.Threading.Tasks;
 using Windows.ApplicationModel.Core;
 using Windows.Devices.Sensors;
 using Xunit;
@@ -74,6 +78,21 @@ namespace Ralnotro.MobileDissector.Tracker.Tests
             Package package = _fixture.Next();
             Assert.Empty(package.Commands);
             Assert.Equal(2, package.SerialNumber);
+
+            // A proxy that the send cannot use makes it throw; the deferral is still completed
+            // well before Windows' deadline.
+            IWebProxy proxy = HttpClient.DefaultProxy;
+            HttpClient.DefaultProxy = new WebProxy("ftp://127.0.0.1:21");
+            try
+            {
+                var stopwatch = Stopwatch.StartNew();
+                CoreApplication.RaiseSuspending();
+                Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(4));
+            }
+            finally
+            {
+                HttpClient.DefaultProxy = proxy;
+            }
         }
 
         [Fact]
@@ -90,6 +109,14 @@ namespace Ralnotro.MobileDissector.Tracker.Tests
             Assert.Equal("Catalog", command.Text("car"));
             Assert.Equal("Item", command.Text("la"));
             Assert.Equal(3, command.Number("va"));
+
+            // Sends less than a second apart still add up to the session's duration.
+            for (int i = 0; i < 4; i++)
+            {
+                Thread.Sleep(700);
+                AppTracker.TrackEvent("Tick");
+            }
+            Assert.True(_fixture.Next(4).Last().Header.Number("dur") >= 2);
         }
 
         [Fact]
@@ -118,6 +145,14 @@ namespace Ralnotro.MobileDissector.Tracker.Tests
             AppTracker.EndEvent(eventId);
             AppTracker.EndEvent(eventId);
             Assert.Equal("Play", _fixture.Next().Command.Text("ac"));
+            _fixture.AssertNothingSent();
+
+            // Timed events begun and ended on several threads each send once, with their own
+            // serial number.
+            var eventIds = new int[1000];
+            Parallel.For(0, eventIds.Length, i => eventIds[i] = AppTracker.BeginEvent("Play"));
+            Parallel.ForEach(eventIds, AppTracker.EndEvent);
+            Assert.Equal(Enumerable.Range(3, 1000), _fixture.Next(1000).Select(p => p.SerialNumber));
             _fixture.AssertNothingSent();
         }
 

@@ -15,7 +15,7 @@ namespace Ralnotro.MobileDissector.Tracker.Tests
         [InlineData(6u, "WIFI", "-")]
         [InlineData(71u, "WIFI", "-")]
         [InlineData(243u, "CELLNETWORK", "Carrier")]
-        [InlineData(344u, "CELLNETWORK", "Carrier")]
+        [InlineData(244u, "CELLNETWORK", "Carrier")]
         [InlineData(1u, "-", "-")]
         [InlineData(null, "NOTAVAILABLE", "-")]
         public void ConnectionTypeAndCarrierFollowTheAdapter(uint? ianaInterfaceType, string connectionType, string carrier)
