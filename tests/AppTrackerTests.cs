@@ -139,20 +139,21 @@ namespace Ralnotro.MobileDissector.Tracker.Tests
         {
             Assert.Equal(-1, _fixture.EarlyEventId);
             _fixture.Resume();
+
+            // Timed events begun and ended on several threads each send once, with their own
+            // serial number. Enough begins, right after the launch, that unguarded ones lose
+            // entries.
+            var eventIds = new int[100000];
+            Parallel.For(0, eventIds.Length, i => eventIds[i] = AppTracker.BeginEvent("Play"));
+            Parallel.ForEach(eventIds.Where((id, i) => i % 100 == 0), AppTracker.EndEvent);
+            Assert.Equal(Enumerable.Range(2, 1000), _fixture.Next(1000).Select(p => p.SerialNumber));
+
             int eventId = AppTracker.BeginEvent("Play");
             AppTracker.EndEvent(-1);
             AppTracker.EndEvent(eventId + 1);
             AppTracker.EndEvent(eventId);
             AppTracker.EndEvent(eventId);
             Assert.Equal("Play", _fixture.Next().Command.Text("ac"));
-            _fixture.AssertNothingSent();
-
-            // Timed events begun and ended on several threads each send once, with their own
-            // serial number.
-            var eventIds = new int[1000];
-            Parallel.For(0, eventIds.Length, i => eventIds[i] = AppTracker.BeginEvent("Play"));
-            Parallel.ForEach(eventIds, AppTracker.EndEvent);
-            Assert.Equal(Enumerable.Range(3, 1000), _fixture.Next(1000).Select(p => p.SerialNumber));
             _fixture.AssertNothingSent();
         }
 
