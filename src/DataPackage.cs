@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace Ralnotro.MobileDissector.Tracker
 {
     /// <summary>
-    /// Serialized payload: version, header and commands, declared in DataPackage.2.cs.
+    /// Serialized payload: version, header and commands, declared in DataPackage.Contract.cs.
     /// </summary>
     partial class DataPackage
     {
