@@ -44,7 +44,7 @@ namespace Ralnotro.MobileDissector.Tracker
             }
         }
         /// <summary>
-        /// Seriralize data package to JSON string
+        /// Serialize data package to JSON string
         /// </summary>
         /// <param name="dataPackage">Data package</param>
         /// <returns>JSON string of data package</returns>

@@ -32,7 +32,7 @@ namespace Ralnotro.MobileDissector.Tracker
         public int IsAccelerometerSensorExist { get; set; }
 
         [DataMember(Name = "co")]
-        public int IsComapssExist { get; set; }
+        public int IsCompassExist { get; set; }
 
         [DataMember(Name = "gps")]
         public int IsGpsExist { get; set; }

@@ -46,7 +46,7 @@ namespace Ralnotro.MobileDissector.Tracker
         /// clamping negative spans to 0; before TrackLaunching there is no reference time, so the
         /// total stays 0.
         /// </summary>
-        void UpdateSessoinDuration()
+        void UpdateSessionDuration()
         {
             DateTime currentTime = DateTime.Now;
             if (_previousRecordedTime != DateTime.MinValue)
@@ -74,7 +74,7 @@ namespace Ralnotro.MobileDissector.Tracker
 
         public int GetSessionDuration()
         {
-            UpdateSessoinDuration();
+            UpdateSessionDuration();
             return _totalDurationInSeconds;
         }
 
@@ -121,9 +121,9 @@ namespace Ralnotro.MobileDissector.Tracker
                 command.IsAccelerometerSensorExist = 0;
 
             if (_systemInfoCollector.IsCompassExist())
-                command.IsComapssExist = 1;
+                command.IsCompassExist = 1;
             else
-                command.IsComapssExist = 0;
+                command.IsCompassExist = 0;
             // -1 is sent for checks that do not apply on this platform.
             command.IsCracked = -1;
             command.IsGpsExist = (int)_systemInfoCollector.GetGpsExistInfo();

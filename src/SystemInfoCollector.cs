@@ -19,9 +19,9 @@ namespace Ralnotro.MobileDissector.Tracker
         #region Fields
 
         /// <summary>
-        /// The device id.
+        /// The key under which the device id is stored.
         /// </summary>
-        private const string DeviceId = "SysInfo_DeviceId";
+        private const string DeviceIdKey = "SysInfo_DeviceId";
 
         /// <summary>
         /// The device hardware information
@@ -57,15 +57,15 @@ namespace Ralnotro.MobileDissector.Tracker
             // that store is cleared.
             var dataStore = DataStore.Default;
             string deviceId;
-            if (dataStore.ContainsKey(DeviceId))
+            if (dataStore.ContainsKey(DeviceIdKey))
             {
-                deviceId = (string)dataStore[DeviceId];
+                deviceId = (string)dataStore[DeviceIdKey];
                 return deviceId;
             }
             var toStore = Guid.NewGuid();
             // "N" format gives 32 hex digits with no hyphens.
             var toStoreString = toStore.ToString("N");
-            dataStore[DeviceId] = toStoreString;
+            dataStore[DeviceIdKey] = toStoreString;
             return toStoreString;
         }
 
@@ -363,8 +363,8 @@ namespace Ralnotro.MobileDissector.Tracker
         /// </summary>
         public string GetOSPreferredLanguage()
         {
-            string rawueString = GlobalizationPreferences.Languages[0];
-            string lowerCaseString = rawueString.ToLower();
+            string rawValueString = GlobalizationPreferences.Languages[0];
+            string lowerCaseString = rawValueString.ToLower();
             if (lowerCaseString.Equals("zh-hans-cn"))
             {
                 return "zh-CN";
@@ -424,7 +424,7 @@ namespace Ralnotro.MobileDissector.Tracker
 
 
         /// <summary>
-        /// Device Hardware Informtion related to model
+        /// Device Hardware Information related to model
         /// </summary>
         private class DeviceHardwareInformation
         {
