@@ -28,7 +28,7 @@ namespace Ralnotro.MobileDissector.Tracker
                 Category = category,
                 Label = label,
                 Value = value,
-                EventType = 1,
+                EventType = (int)EventType.DotEvent,
                 HappenTime = TimeUtility.GetDateTimeString(happenTime),
                 Duration = 0
             };
@@ -37,8 +37,8 @@ namespace Ralnotro.MobileDissector.Tracker
         }
 
         /// <summary>
-        /// EventType 2 marks a timed event; it is stored under a new id and sent only when EndTrack
-        /// is called with that id.
+        /// EventType.DurationEvent marks a timed event; it is stored under a new id and sent only
+        /// when EndTrack is called with that id.
         /// </summary>
         public int BeginTrack(string action, string category, string label, int value)
         {
@@ -54,7 +54,7 @@ namespace Ralnotro.MobileDissector.Tracker
                 Category = category,
                 Label = label,
                 Value = value,
-                EventType = 2,
+                EventType = (int)EventType.DurationEvent,
                 HappenTime = TimeUtility.GetDateTimeString(happenTime),
                 Duration = 0
             };
