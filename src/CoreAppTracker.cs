@@ -269,11 +269,8 @@ namespace Ralnotro.MobileDissector.Tracker
                 if (appVersionElement == null)
                     throw new Exception("MobileDissectorConfig.xml's <AppVersion> section is required.");
 
-                string appKey = appKeyElement.Value;
-                string appVersion = appVersionElement.Value;
-
-                AppKey = appKey;
-                AppVersion = appVersion;
+                AppKey = appKeyElement.Value;
+                AppVersion = appVersionElement.Value;
             }
         }
 

@@ -59,8 +59,7 @@ namespace Ralnotro.MobileDissector.Tracker
             // Rewind after writing, otherwise ReadToEnd returns an empty string.
             ms.Seek(0, SeekOrigin.Begin);
             StreamReader sr = new StreamReader(ms, true);
-            string jsonString = sr.ReadToEnd();
-            return jsonString;
+            return sr.ReadToEnd();
         }
 
     }

@@ -103,16 +103,16 @@ namespace Ralnotro.MobileDissector.Tracker
             else
             {
                 DateTime endHappenTime = DateTime.Now;
-                TimeSpan durationInSeconds = endHappenTime - beginHappenTime;
-                int durationInSecondsNumber = (int)durationInSeconds.TotalSeconds;
+                TimeSpan timeSpan = endHappenTime - beginHappenTime;
+                int durationInSeconds = (int)timeSpan.TotalSeconds;
                 // A clock set backwards would give a negative span; it is clamped to 0.
-                if (durationInSecondsNumber < 0)
+                if (durationInSeconds < 0)
                 {
                     duration = 0;
                 }
                 else
                 {
-                    duration = durationInSecondsNumber;
+                    duration = durationInSeconds;
                 }
             }
 

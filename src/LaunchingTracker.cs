@@ -87,8 +87,7 @@ namespace Ralnotro.MobileDissector.Tracker
         {
             if (String.IsNullOrEmpty(_sessionId))
             {
-                var guid = Guid.NewGuid();
-                _sessionId = guid.ToString("N");
+                _sessionId = Guid.NewGuid().ToString("N");
             }
 
             return _sessionId;

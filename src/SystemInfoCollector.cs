@@ -56,15 +56,12 @@ namespace Ralnotro.MobileDissector.Tracker
             // The generated id persists in DataStore, so it stays the same across launches until
             // that store is cleared.
             var dataStore = DataStore.Default;
-            string deviceId;
             if (dataStore.ContainsKey(DeviceIdKey))
             {
-                deviceId = (string)dataStore[DeviceIdKey];
-                return deviceId;
+                return (string)dataStore[DeviceIdKey];
             }
-            var toStore = Guid.NewGuid();
             // "N" format gives 32 hex digits with no hyphens.
-            var toStoreString = toStore.ToString("N");
+            var toStoreString = Guid.NewGuid().ToString("N");
             dataStore[DeviceIdKey] = toStoreString;
             return toStoreString;
         }
@@ -270,7 +267,7 @@ namespace Ralnotro.MobileDissector.Tracker
                 {
                     // This container id is the one queried for the machine's own properties; the
                     // requested keys limit which properties are returned.
-                    var temp = PnpObject.CreateFromIdAsync(PnpObjectType.DeviceContainer, "{00000000-0000-0000-FFFF-FFFFFFFFFFFF}",
+                    var pnpObj = PnpObject.CreateFromIdAsync(PnpObjectType.DeviceContainer, "{00000000-0000-0000-FFFF-FFFFFFFFFFFF}",
                         new[] { "System.ItemNameDisplay", 
                             "System.Devices.LocalMachine",
                             "System.Devices.DeviceDescription1",
@@ -278,8 +275,7 @@ namespace Ralnotro.MobileDissector.Tracker
                             "System.Devices.Manufacturer",
                             "System.Devices.ModelName",
                             "System.Devices.ModelNumber",
-                            "System.Devices.FriendlyName"}).AsTask();
-                    var pnpObj = temp.Result;
+                            "System.Devices.FriendlyName"}).AsTask().Result;
                     DeviceHardwareInformation deviceHardwareInformation = new DeviceHardwareInformation();
                     // No result
                     if (pnpObj == null || pnpObj.Properties == null || pnpObj.Properties.Count == 0)
@@ -291,49 +287,35 @@ namespace Ralnotro.MobileDissector.Tracker
                     var resultProperties = pnpObj.Properties;
                     if (resultProperties.ContainsKey("System.ItemNameDisplay"))
                     {
-                        var itemNameDisplay = (string)pnpObj.Properties["System.ItemNameDisplay"];
-                        deviceHardwareInformation.ItemNameDisplay = itemNameDisplay;
+                        deviceHardwareInformation.ItemNameDisplay = (string)pnpObj.Properties["System.ItemNameDisplay"];
                     }
                     if (resultProperties.ContainsKey("System.Devices.LocalMachine"))
                     {
-                        var localMachineProperty = Convert.ToBoolean(pnpObj.Properties["System.Devices.LocalMachine"]);
-                        deviceHardwareInformation.IsLocalMachine = localMachineProperty;
+                        deviceHardwareInformation.IsLocalMachine = Convert.ToBoolean(pnpObj.Properties["System.Devices.LocalMachine"]);
                     }
                     if (resultProperties.ContainsKey("System.Devices.DeviceDescription1"))
                     {
-                        var deviceDescription1 = (string)pnpObj
-                        .Properties["System.Devices.DeviceDescription1"];
-                        deviceHardwareInformation.DeviceDescription1 = deviceDescription1;
+                        deviceHardwareInformation.DeviceDescription1 = (string)pnpObj.Properties["System.Devices.DeviceDescription1"];
                     }
                     if (resultProperties.ContainsKey("System.Devices.DeviceDescription2"))
                     {
-                        var deviceDescription2 = (string)pnpObj
-                            .Properties["System.Devices.DeviceDescription2"];
-                        deviceHardwareInformation.DeviceDescription2 = deviceDescription2;
+                        deviceHardwareInformation.DeviceDescription2 = (string)pnpObj.Properties["System.Devices.DeviceDescription2"];
                     }
                     if (resultProperties.ContainsKey("System.Devices.Manufacturer"))
                     {
-                        var manufacturer = (string)pnpObj
-                            .Properties["System.Devices.Manufacturer"];
-                        deviceHardwareInformation.Manufacturer = manufacturer;
+                        deviceHardwareInformation.Manufacturer = (string)pnpObj.Properties["System.Devices.Manufacturer"];
                     }
                     if (resultProperties.ContainsKey("System.Devices.ModelName"))
                     {
-                        var modelName = (string)pnpObj
-                            .Properties["System.Devices.ModelName"];
-                        deviceHardwareInformation.ModelName = modelName;
+                        deviceHardwareInformation.ModelName = (string)pnpObj.Properties["System.Devices.ModelName"];
                     }
                     if (resultProperties.ContainsKey("System.Devices.ModelNumber"))
                     {
-                        var modelNumber = (string)pnpObj
-                            .Properties["System.Devices.ModelNumber"];
-                        deviceHardwareInformation.ModelNumber = modelNumber;
+                        deviceHardwareInformation.ModelNumber = (string)pnpObj.Properties["System.Devices.ModelNumber"];
                     }
                     if (resultProperties.ContainsKey("System.Devices.FriendlyName"))
                     {
-                        var friendlyName = (string)pnpObj
-                            .Properties["System.Devices.FriendlyName"];
-                        deviceHardwareInformation.FriendlyName = friendlyName;
+                        deviceHardwareInformation.FriendlyName = (string)pnpObj.Properties["System.Devices.FriendlyName"];
                     }
                     return deviceHardwareInformation;
                 });
@@ -351,8 +333,7 @@ namespace Ralnotro.MobileDissector.Tracker
             }
             catch (Exception)
             {
-                DeviceHardwareInformation deviceHardwareInformation = new DeviceHardwareInformation();
-                _deviceHardwareInformation = deviceHardwareInformation;
+                _deviceHardwareInformation = new DeviceHardwareInformation();
             }
         }
 
