@@ -344,8 +344,7 @@ namespace Ralnotro.MobileDissector.Tracker
         /// </summary>
         public string GetOSPreferredLanguage()
         {
-            string rawValueString = GlobalizationPreferences.Languages[0];
-            string lowerCaseString = rawValueString.ToLower();
+            string lowerCaseString = GlobalizationPreferences.Languages[0].ToLower();
             if (lowerCaseString.Equals("zh-hans-cn"))
             {
                 return "zh-CN";
